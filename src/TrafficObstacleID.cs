@@ -1,0 +1,10 @@
+using UnityEngine;
+using ModTool.Interface;
+
+/// <summary>
+/// Marker component with no members; found by type only.
+/// </summary>
+public class TrafficObstacleID : ModBehaviour
+{
+    
+}
