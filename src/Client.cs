@@ -17,9 +17,9 @@ public class Client : ModBehaviour
     public InputField Rtimer;
     public PreCalculate m_PreCal;
 
-    private int port = 7778;
+    public int port = 7778;
 
-    private string ip = "203.0.113.25";
+    public string ip = "203.0.113.25";
 
     private short messageID = 1000;
 
