@@ -35,14 +35,6 @@ using ModTool.Interface;
 
         void Start()
         {
-            // Index i in these arrays refers to CRVehicles[i].
-            TireRotation = new Vector3[SpawnPoints.Length];
-            CurrentPos = new Vector3[SpawnPoints.Length];
-            PreviousPos = new Vector3[SpawnPoints.Length];
-            CurrentVelocty = new Vector3[SpawnPoints.Length];
-            Throttle = new float[SpawnPoints.Length];
-            BrakeTrigger = new CarTriggers[SpawnPoints.Length];
-
             foreach (Transform child in SpawnPoints)
             {
                 if (CRVehicles.Count < 5)
@@ -52,6 +44,15 @@ using ModTool.Interface;
                     CRVehicles.Add(AiPrefab.transform);
                 }
             }
+
+            // Index i in these arrays refers to CRVehicles[i], which also holds the vehicles of a
+            // copied piece.
+            TireRotation = new Vector3[CRVehicles.Count];
+            CurrentPos = new Vector3[CRVehicles.Count];
+            PreviousPos = new Vector3[CRVehicles.Count];
+            CurrentVelocty = new Vector3[CRVehicles.Count];
+            Throttle = new float[CRVehicles.Count];
+            BrakeTrigger = new CarTriggers[CRVehicles.Count];
         }
 
         void LateUpdate()
