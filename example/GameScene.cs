@@ -294,6 +294,9 @@ public static class GameScene
         var refreshTimer = Ui<InputField>("RefreshTimer");
         var heightPreview = Ui<RawImage>("HeightPreview");
 
+        // The editor switch runs before PreCalculate, so that its Shift+R sees the code before the reset.
+        var menu = Obj("Menu").AddComponent<PauseDetection>();
+        var enabler = Obj("EditorSwitch").AddComponent<CreationEnabler>();
         var precalculate = Obj("Precalculate");
         var pre = precalculate.AddComponent<PreCalculate>();
         var waypoints = precalculate.AddComponent<AllWayPoints>();
@@ -341,8 +344,6 @@ public static class GameScene
         editor.Seed.Add(" ");
         blockType.onValueChanged = value => editor.ChangeOnButton();
 
-        var menu = Obj("Menu").AddComponent<PauseDetection>();
-        var enabler = Obj("EditorSwitch").AddComponent<CreationEnabler>();
         menu.MenuCanvas = new[] { menuCanvas };
         menu.SpawnerCamera = spawnerCamera;
         menu.TrackEditorSwitch = enabler;

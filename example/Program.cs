@@ -112,12 +112,13 @@ public class Host
 
     void Show(string name)
     {
-        if (name == "RenderSettings")
+        var go = Find(name);
+        var settings = typeof(Engine).Assembly.GetType("UnityEngine." + name);
+        if (go == null && settings != null)
         {
-            foreach (var f in typeof(RenderSettings).GetFields()) output.WriteLine($"RenderSettings.{f.Name} = {Format(f.GetValue(null))}");
+            foreach (var f in settings.GetFields(BindingFlags.Static | BindingFlags.Public)) output.WriteLine($"{name}.{f.Name} = {Format(f.GetValue(null))}");
             return;
         }
-        var go = Find(name);
         if (go == null)
         {
             output.WriteLine("error: no object " + name);

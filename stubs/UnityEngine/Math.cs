@@ -82,7 +82,8 @@ namespace UnityEngine
                 var e = MathF.Abs(f.y) > 0.99999f
                     ? new Vector3(MathF.Asin(-MathF.Sign(f.y)), MathF.Atan2(-r.z, r.x), 0)
                     : new Vector3(MathF.Asin(-f.y), MathF.Atan2(f.x, f.z), MathF.Atan2(r.y, u.y));
-                return new Vector3(Mathf.Repeat(e.x * Mathf.Rad2Deg, 360), Mathf.Repeat(e.y * Mathf.Rad2Deg, 360), Mathf.Repeat(e.z * Mathf.Rad2Deg, 360));
+                static float Degrees(float radians) => MathF.Round(Mathf.Repeat(radians * Mathf.Rad2Deg, 360), 4) % 360;
+                return new Vector3(Degrees(e.x), Degrees(e.y), Degrees(e.z));
             }
         }
 
