@@ -84,10 +84,7 @@ public class AllWayPoints : ModBehaviour
                 Destroy(lol);
             }
 
-            for (int i = 0; i < AllSpawnedCars.Count; i++)
-            {
-                AllSpawnedCars.RemoveAt(i);
-            }
+            AllSpawnedCars.Clear();
 
             CarsSpawned = false;
         }
@@ -113,10 +110,7 @@ public class AllWayPoints : ModBehaviour
                 Destroy(lol);
             }
 
-            for (int i = 0; i < AllSpawnedCars.Count; i++)
-            {
-                AllSpawnedCars.RemoveAt(i);
-            }
+            AllSpawnedCars.Clear();
 
             CarsSpawned = false;
         }
