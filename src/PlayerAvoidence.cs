@@ -94,7 +94,13 @@ public class PlayerAvoidence : ModBehaviour
 
         
 
-        ClosestCar = FindClosestCar().transform;
+        // With no other car, as in the last frame of cars being cleared, there is nothing to compare.
+        GameObject closestCar = FindClosestCar();
+        if (closestCar == null)
+        {
+            return;
+        }
+        ClosestCar = closestCar.transform;
 
         Distance1 = Vector3.Distance(ClosestObstacle.position, transform.position);
         if (GameObject.Find("Player_Human") != null)
