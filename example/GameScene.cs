@@ -86,11 +86,11 @@ public static class GameScene
     {
         var piece = Piece("Drainage", "DR", Type.StraightPiece, false, 0, 0, 20);
         var area = piece.AddComponent<TeleportationArea>();
-        area.TeleportationSpot1 = Obj("TeleportationSpot1", piece, 2, 0, 5);
-        Obj("DrainageEnd", piece, 2, 0, 15);
-        var oncoming = Obj("DrainageEndOncoming", piece, -2, 0, 5, 180).AddComponent<TeleportationArea>();
+        area.TeleportationSpot1 = Obj("TeleportationSpot1", piece, 3, 0, 4);
+        Obj("DrainageEnd", piece, 3, 0, 16);
+        var oncoming = Obj("DrainageEndOncoming", piece, -3, 0, 4, 180).AddComponent<TeleportationArea>();
         oncoming.IsOncoming = true;
-        oncoming.TeleportationSpot1 = Obj("OncomingTeleportationSpot1", piece, -2, 0, 15);
+        oncoming.TeleportationSpot1 = Obj("OncomingTeleportationSpot1", piece, -3, 0, 16);
         return piece;
     }
 
@@ -175,7 +175,7 @@ public static class GameScene
         var agent = Obj("PathFollower", car).AddComponent<NavMeshAgent>();
         var body = Obj("Body", car);
         Box(body, 2, 1.5f, 4);
-        body.AddComponent<Rigidbody>().mass = 20000;
+        body.AddComponent<Rigidbody>().mass = 200000;
         body.AddComponent<TrafficObstacleID>();
         var wheels = new WheelCollider[4];
         for (int i = 0; i < 4; i++)
