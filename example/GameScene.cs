@@ -119,9 +119,9 @@ public static class GameScene
     static GameObject CrossRoad(GameObject vehiclePrefab)
     {
         var piece = Piece("CrossRoad", "CR", Type.StraightPiece, false, 0, 0, 20);
-        var ai = Obj("CrossRoadAI", piece).AddComponent<CrossRoadAIV2>();
-        ai.SpawnPoints = new[] { Obj("SpawnPoint1", ai.gameObject, -40, 0, 8, 90).transform, Obj("SpawnPoint2", ai.gameObject, -25, 0, 8, 90).transform };
-        ai.targetPos = new[] { Obj("TargetPos1", ai.gameObject, -50, 0, 8).transform, Obj("TargetPos2", ai.gameObject, 50, 0, 8).transform };
+        var ai = Obj("CrossRoadAI", piece, 0, 0, 10, 90).AddComponent<CrossRoadAIV2>();
+        ai.SpawnPoints = new[] { Obj("SpawnPoint1", ai.gameObject, 2, 0, -40).transform, Obj("SpawnPoint2", ai.gameObject, 2, 0, -25).transform };
+        ai.targetPos = new[] { Obj("TargetPos1", ai.gameObject, 2, 0, -50).transform, Obj("TargetPos2", ai.gameObject, 2, 0, 50).transform };
         ai.CRCarPrefabs = new[] { vehiclePrefab };
 
         var switcher = piece.AddComponent<TrafficLightSwitcher>();
@@ -136,10 +136,10 @@ public static class GameScene
             Box(car, 2, 2, 2);
             return car.transform;
         }
-        groups.CarsPos = new[] { CrossCar("CrossCar1", 7, 0, 180), CrossCar("CrossCar2", 7, 40, 180) };
-        groups.CarsPos2 = new[] { CrossCar("CrossCar3", 5, 20, 180) };
-        groups.OpposingCarsPos = new[] { CrossCar("CrossCar4", -5, -20, 0) };
-        groups.OpposingCarsPos2 = new[] { CrossCar("CrossCar5", -7, 30, 0) };
+        groups.CarsPos = new[] { CrossCar("CrossCar1", 7, 0, 180) };
+        groups.CarsPos2 = new[] { CrossCar("CrossCar2", 5, 20, 180) };
+        groups.OpposingCarsPos = new[] { CrossCar("CrossCar3", -5, -20, 0) };
+        groups.OpposingCarsPos2 = new[] { CrossCar("CrossCar4", -7, 30, 0) };
         groups.CarSpeed = groups.CarSpeed3 = 10;
         groups.CarSpeed2 = groups.CarSpeed4 = 8;
 
@@ -149,7 +149,7 @@ public static class GameScene
         Box(car, 2, 1, 2);
         var body = car.AddComponent<Rigidbody>();
         body.mass = 1000;
-        body.drag = 1;
+        body.drag = 0.2f;
         var wheels = new WheelCollider[4];
         string[] corners = { "FL", "FR", "RL", "RR" };
         for (int i = 0; i < 4; i++)

@@ -17,7 +17,7 @@ namespace UnityEngine
 
         internal Vector3 Min => transform.position + center - size / 2;
         internal Vector3 Max => transform.position + center + size / 2;
-        internal bool Holds(Vector3 p) => p.x > Min.x && p.x < Max.x && p.y > Min.y && p.y < Max.y && p.z > Min.z && p.z < Max.z;
+        internal bool Holds(Vector3 p) => p.x >= Min.x && p.x <= Max.x && p.y >= Min.y && p.y <= Max.y && p.z >= Min.z && p.z <= Max.z;
         internal bool Overlaps(Collider o)
         {
             Vector3 a = Min, b = Max, c = o.Min, d = o.Max;
