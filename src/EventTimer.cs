@@ -93,8 +93,8 @@ public class EventTimer : ModBehaviour
             {
                 TimerTime += Time.deltaTime;
             }
-            // Example: TimerTime 75.25 shows "Time:01:15.250". The fraction has no padding, so
-            // 0.05 s shows ".50".
+            // Example: TimerTime 75.25 shows "Time:01:15.250". The fraction is padded to three
+            // digits, so 0.05 s shows ".050".
             float minutes = Mathf.Floor(TimerTime / 60);
             float seconds = TimerTime % 60;
             float fraction = (int)(TimerTime * 1000) % 1000;
@@ -116,7 +116,7 @@ public class EventTimer : ModBehaviour
                 SecondString = (((int)seconds).ToString());
             }
 
-            TimerString.text = "Time:" + MinuteString + ":" + SecondString + "." + fraction;
+            TimerString.text = "Time:" + MinuteString + ":" + SecondString + "." + fraction.ToString("000");
         }
         else 
         {
