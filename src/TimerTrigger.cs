@@ -14,9 +14,8 @@ public class TimerTrigger : ModBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        // Both name checks on the same root cannot be true at once, so this branch never sets
-        // InTrigger.
-        if (other.transform.root.name == "Player_Human" && other.transform.root.name == "Player_Networked" && IsFinish == false && IsSingleplayer == false)
+        // In a multiplayer session either player registers at a start trigger.
+        if ((other.transform.root.name == "Player_Human" || other.transform.root.name == "Player_Networked") && IsFinish == false && IsSingleplayer == false)
         {
             InTrigger = true;
         }
