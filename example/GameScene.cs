@@ -250,6 +250,9 @@ public static class GameScene
         foreach (var prefab in new[] { car, vehicle }) Engine.MakePrefab(prefab);
         foreach (var piece in pieces.Concat(twins)) Engine.MakePrefab(piece);
 
+        if (multiplayer)
+            foreach (var trigger in start.GetComponentsInChildren<TimerTrigger>().Concat(twins[0].GetComponentsInChildren<TimerTrigger>()))
+                trigger.IsSingleplayer = false;
         var roomParent = Obj("RoomParent");
         Object.Instantiate(start).transform.SetParent(roomParent.transform);
         var trafficParent = Obj("Traffic");
@@ -358,9 +361,6 @@ public static class GameScene
         var timer = Obj("Timer").AddComponent<EventTimer>();
         timer.TimerString = timerText;
         timer.Countdown = true;
-        if (multiplayer)
-            foreach (var trigger in GameObject.FindWithTag("GameController").GetComponentsInChildren<TimerTrigger>())
-                trigger.IsSingleplayer = false;
 
         var terrain = Obj("Terrain").AddComponent<Terrain>();
         terrain.terrainData = new TerrainData { heightmapResolution = 33, name = "TerrainData" };
