@@ -302,6 +302,7 @@ public class PreCalculate : ModBehaviour
                 {
                     GeneratedSeed = true;
                     Seed = Seed.Substring(0, Seed.Length - 1);
+                    TheClient.OutgoingSeed = Seed;
                     // Water is levelled with the last piece's TerrainPos child.
                     Water.position = new Vector3(0, SpawnedRoomIds[SpawnedRoomIds.Count-1].transform.Find("TerrainPos").transform.position.y, 0);
                 }
