@@ -13,6 +13,7 @@ using System.Text;
 using System.Threading.Tasks;
 
 [assembly: InternalsVisibleTo("SeedServer")]
+[assembly: InternalsVisibleTo("Tests")]
 
 namespace UnityEngine.Networking
 {
