@@ -101,7 +101,8 @@ public class PreCalculate : ModBehaviour
             GenerateFromSeed = true;
             GeneratedSeed = false;
             CurrSeedArrayIndex = 1;
-            foreach (ObjectID ID in SpawnedRoomIds)
+            // Every piece now, also one spawned after SpawnedRoomIds was last collected.
+            foreach (ObjectID ID in FindObjectsOfType<ObjectID>())
             {
                 Destroy(ID.gameObject);
             }
