@@ -45,6 +45,15 @@ public class CodeTests
     }
 
     [Fact]
+    public void CodeTypedWhileATrackGrowsBuildsOnlyThatTrack()
+    {
+        var play = new Play("--random", "1");
+        play.Run("frames 41");
+        Assert.Equal("ST S4 S4 FI TD1", Load(play, "ST S4 S4 FI TD1").Seed);
+        Assert.Equal(4, Object.FindObjectsOfType<ObjectID>().Length);
+    }
+
+    [Fact]
     public void OneWordCodeIsIgnored()
     {
         var play = new Play("--random", "1");
