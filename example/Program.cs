@@ -150,7 +150,7 @@ public class Host
     static string Format(object value) => value switch
     {
         null => "null",
-        UnityEngine.Object o => o ? o.name : "null",
+        UnityEngine.Object o => o ? o.name ?? o.GetType().Name : "null",
         string s => s,
         float f => f.ToString("0.###", CultureInfo.InvariantCulture),
         IEnumerable list => "[" + string.Join(", ", list.Cast<object>().Select(Format)) + "]",
