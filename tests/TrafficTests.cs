@@ -23,7 +23,7 @@ public class TrafficTests
     {
         var play = Spawned("ST S1 CR S2 FI TD1");
         var awp = Waypoints;
-        Assert.Equal(10, Play.Obj("Traffic").transform.childCount);
+        Assert.Equal(10, Play.Obj("Traffic").transform.Cast<Transform>().Count());
         Assert.Equal(Play.Obj("StartLinePoint").transform, awp.StartingPoints[0]);
         var cars = awp.AllSpawnedCars;
         for (int i = 0; i < 5; i++)
@@ -35,7 +35,7 @@ public class TrafficTests
         }
         play.Run("click Precalculate SwitchSpawn", "frames 1");
         Assert.Empty(awp.AllSpawnedCars);
-        Assert.Equal(0, Play.Obj("Traffic").transform.childCount);
+        Assert.Equal(0, Play.Obj("Traffic").transform.Cast<Transform>().Count());
         Assert.False(awp.CarsSpawned || Play.Obj("CrossRoadAI").activeSelf);
         Assert.Equal("Disable Pure Time Attack Mode", Play.Get<Text>("TrafficStatus").text);
         play.Run("click Precalculate SwitchSpawn", "frames 10");
@@ -55,7 +55,7 @@ public class TrafficTests
         Assert.Equal(9, Waypoints.AllSpawnedCars.Count);
         play.Run("frames 5");
         Assert.Equal(6, Waypoints.AllSpawnedCars.Count);
-        Assert.Equal(6, Play.Obj("Traffic").transform.childCount);
+        Assert.Equal(6, Play.Obj("Traffic").transform.Cast<Transform>().Count());
     }
 
     [Fact]

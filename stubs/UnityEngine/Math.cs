@@ -25,9 +25,7 @@ namespace UnityEngine
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public static Vector3 operator *(float d, Vector3 a) => a * d;
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
         // Equal when closer than 1e-5, as in the engine.
         public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
@@ -137,8 +135,6 @@ namespace UnityEngine
         public static void InitState(int seed) => generator = new System.Random(seed);
         /// <summary>max exclusive.</summary>
         public static int Range(int min, int max) => max <= min ? min : generator.Next(min, max);
-        /// <summary>max inclusive.</summary>
-        public static float Range(float min, float max) => min + (float)generator.NextDouble() * (max - min);
     }
 
     public struct Color

@@ -35,7 +35,7 @@ namespace UnityEngine.Networking
 
     public class NetworkMessage
     {
-        public short msgType;
+        internal short msgType;
         internal byte[] data;
 
         public TMsg ReadMessage<TMsg>() where TMsg : MessageBase, new()

@@ -25,12 +25,7 @@ namespace UnityEngine
         }
     }
 
-    public struct RaycastHit
-    {
-        public Collider collider;
-        public float distance;
-        public Vector3 point;
-    }
+    public struct RaycastHit { }
 
     public static class Physics
     {
@@ -61,7 +56,7 @@ namespace UnityEngine
         /// <summary>The nearest box on the ray within maxDistance; a box that holds the origin is not hit.</summary>
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance)
         {
-            hit = default;
+            hit = new RaycastHit();
             var d = direction.normalized;
             float best = maxDistance;
             bool found = false;
@@ -84,7 +79,6 @@ namespace UnityEngine
                 {
                     best = near;
                     found = true;
-                    hit = new RaycastHit { collider = c, distance = near, point = origin + d * near };
                 }
             }
             return found;

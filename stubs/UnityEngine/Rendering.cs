@@ -53,9 +53,6 @@ namespace UnityEngine
 
         public RenderTexture(int width, int height, int depth) : base(width, height) { }
 
-        /// <summary>How many textures the temporary pool holds.</summary>
-        public static int temporaryCount => pool.Count;
-
         public static RenderTexture GetTemporary(int width, int height)
         {
             var rt = pool.FirstOrDefault(t => !t.inUse && t.width == width && t.height == height);

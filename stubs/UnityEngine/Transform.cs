@@ -57,7 +57,6 @@ namespace UnityEngine
         }
 
         public Transform GetChild(int index) => children[index];
-        public int childCount => children.Count;
         public Transform root => m_Parent is null ? this : m_Parent.root;
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
