@@ -44,7 +44,7 @@ public class TerrainTests
         var output = Path.Combine(Path.GetTempPath(), "blur.pgm");
         var input = Image("frame.pgm", 255, 128, 0, 64);
         play.Run($"render MainCamera {input} {output}", $"render MainCamera {input} {output}");
-        Assert.Equal(1, RenderTexture.pool.Count);
+        Assert.Single(RenderTexture.pool);
         Assert.Equal(File.ReadAllText(input), File.ReadAllText(output));
         Assert.Empty(play.Errors);
     }

@@ -35,7 +35,7 @@ public class TrafficTests
         }
         play.Run("click Precalculate SwitchSpawn", "frames 1");
         Assert.Empty(awp.AllSpawnedCars);
-        Assert.Equal(0, Play.Obj("Traffic").transform.Cast<Transform>().Count());
+        Assert.Empty(Play.Obj("Traffic").transform.Cast<Transform>());
         Assert.False(awp.CarsSpawned || Play.Obj("CrossRoadAI").activeSelf);
         Assert.Equal("Disable Pure Time Attack Mode", Play.Get<Text>("TrafficStatus").text);
         play.Run("click Precalculate SwitchSpawn", "frames 10");
