@@ -215,7 +215,7 @@ namespace UnityEngine
             var found = new List<FieldInfo>();
             for (var t = type; t != typeof(Component); t = t.BaseType)
                 if (t != typeof(MonoBehaviour) && t != typeof(Transform))
-                    found.AddRange(t.GetFields(Declared).Where(f => !f.IsInitOnly && !f.IsNotSerialized
+                    found.AddRange(t.GetFields(Declared).Where(f => !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute))
                         && (t.Assembly == typeof(Object).Assembly || f.IsPublic || f.IsDefined(typeof(SerializeField)))));
             return fields[type] = found.ToArray();
         }
