@@ -26,7 +26,7 @@ public class CodeTests
         Assert.Equal("ST S1 TL S2 CR FI RT0 TD2", pre.Seed);
         Assert.Equal(pre.Seed, Play.Get<InputField>("SeedResult").text);
         Assert.Equal("TimeofDay2 #1B2A49 #111F29 #0C0B09", $"{RenderSettings.skybox} {RenderSettings.ambientSkyColor} {RenderSettings.ambientEquatorColor} {RenderSettings.ambientGroundColor}");
-        Assert.True(Play.Obj("Light2").activeSelf && !Play.Obj("Light1").activeSelf && Play.Get<Light>("Spotlight").enabled);
+        Assert.True(Play.Obj("Light2").activeInHierarchy && !Play.Obj("Light1").activeInHierarchy && Play.Get<Light>("Spotlight").enabled);
         Assert.False(Play.Get<AllWayPoints>("Precalculate").CanSpawnCar);
         Assert.Equal("Disable Pure Time Attack Mode", Play.Get<Text>("TrafficStatus").text);
         Assert.Empty(play.Errors);
@@ -39,7 +39,7 @@ public class CodeTests
         var pre = Load(play, "ST S2 TR FI TD1");
         Assert.Equal("ST S2 TR FI TD1", pre.Seed);
         Assert.Equal("TimeofDay1 #8292BA #9D8AA3 #2A2733", $"{RenderSettings.skybox} {RenderSettings.ambientSkyColor} {RenderSettings.ambientEquatorColor} {RenderSettings.ambientGroundColor}");
-        Assert.True(Play.Obj("Light1").activeSelf && !Play.Obj("Light2").activeSelf && !Play.Get<Light>("Spotlight").enabled);
+        Assert.True(Play.Obj("Light1").activeInHierarchy && !Play.Obj("Light2").activeInHierarchy && !Play.Get<Light>("Spotlight").enabled);
         Assert.True(Play.Get<AllWayPoints>("Precalculate").CanSpawnCar);
         Assert.Empty(play.Errors);
     }

@@ -18,20 +18,20 @@ public class EditorTests
     public void EditorBuildsACodeThatLoadsAsTheSameTrack()
     {
         var play = OpenEditor();
-        Assert.False(Play.Obj("PrimaryCanvas").activeSelf);
-        Assert.True(Play.Obj("SecondaryCanvas").activeSelf && Play.Obj("EditorCamera").activeSelf && Play.Obj("TrackCreation").activeSelf);
+        Assert.False(Play.Obj("PrimaryCanvas").activeInHierarchy);
+        Assert.True(Play.Obj("SecondaryCanvas").activeInHierarchy && Play.Obj("EditorCamera").activeInHierarchy && Play.Obj("TrackCreation").activeInHierarchy);
         Assert.False(Play.Get<AllWayPoints>("Precalculate").CanSpawnCar);
         Assert.Equal("ST ", Code);
         play.Run("scroll 1", "scroll 1", "mouse 2", "choose BlockType 1", "scroll 1", "scroll 1", "mouse 2", "scroll 1", "mouse 2");
         Assert.Equal("ST TL CR FI RT0 TD1", Code);
-        var placed = Play.Obj("RoomParent").transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.position).ToList();
+        var placed = Play.Obj("RoomParent").transform.Cast<Transform>().Where(t => t.gameObject.activeInHierarchy).Select(t => t.position).ToList();
         play.Run("drag 2 0", "scroll 1 held", "frames 20");
         Assert.Equal(10, Play.Obj("EditorCamera").transform.eulerAngles.y, 1);
         Assert.Equal(-28, Play.Obj("ZoomableCamera").transform.localPosition.z);
         Assert.Equal(Play.Get<TrackCreation>("TrackCreation").PreviewBlock.GetComponentInChildren<Renderer>().bounds.center, Play.Obj("EditorCamera").transform.position);
         play.Run("key m", "frames 2");
-        Assert.True(Play.Obj("PrimaryCanvas").activeSelf);
-        Assert.False(Play.Obj("TrackCreation").activeSelf);
+        Assert.True(Play.Obj("PrimaryCanvas").activeInHierarchy);
+        Assert.False(Play.Obj("TrackCreation").activeInHierarchy);
         play.Run("type SeedInput " + Code, "click Precalculate ManualSeed", "frames 50");
         var loaded = new[] { Play.Obj("StartingLine").transform.position }.Concat(Play.Obj("RoomParent").transform.Cast<Transform>().Select(t => t.position));
         Assert.Equal(placed.Take(3), loaded.Take(3));
@@ -69,7 +69,7 @@ public class EditorTests
         var play = OpenEditor();
         play.Run("mouse 2", "key left shift+r", "frames 2");
         Assert.False(Play.Get<CreationEnabler>("EditorSwitch").TCratorSwitch);
-        Assert.True(Play.Obj("PrimaryCanvas").activeSelf);
+        Assert.True(Play.Obj("PrimaryCanvas").activeInHierarchy);
         Assert.Equal(new[] { " " }, Play.Get<TrackCreation>("TrackCreation").Seed);
         Assert.Empty(play.Errors);
     }
@@ -82,13 +82,13 @@ public class EditorTests
         var ids = Object.FindObjectsOfType<ObjectID>();
         Vector3 first = ids[0].transform.position, last = ids[^1].transform.position;
         var camera = Play.Get<Camera>("SpawnerCamera");
-        Assert.True(Play.Obj("MenuCanvas").activeSelf && Cursor.visible);
+        Assert.True(Play.Obj("MenuCanvas").activeInHierarchy && Cursor.visible);
         Assert.Equal(1, camera.rect.width, 2);
         Assert.Equal(Vector3.Distance(first, last), camera.orthographicSize, 0);
         Assert.Equal((first.x + last.x) / 2, camera.transform.position.x, 0);
         Assert.Equal(90, camera.transform.eulerAngles.x, 1);
         play.Run("key m", "frames 100");
-        Assert.False(Play.Obj("MenuCanvas").activeSelf || Cursor.visible);
+        Assert.False(Play.Obj("MenuCanvas").activeInHierarchy || Cursor.visible);
         Assert.Equal(0.25f, camera.rect.width, 2);
         Assert.Equal(100, camera.orthographicSize, 1);
         Assert.Equal(Camera.main.transform.position.z, camera.transform.position.z, 1);

@@ -23,8 +23,8 @@ public class TrackTests
         Assert.Equal(new[] { "ST", "FI" }, new[] { code[0], code[pieces.Count - 1] });
         Assert.Equal(pre.Seed, Play.Get<InputField>("SeedResult").text);
         Assert.Contains(code.Last(), new[] { "TD1", "TD2" });
-        Assert.Equal(code.Last() == "TD2", Play.Obj("Light2").activeSelf);
-        Assert.Equal(code.Last() == "TD1", Play.Obj("Light1").activeSelf);
+        Assert.Equal(code.Last() == "TD2", Play.Obj("Light2").activeInHierarchy);
+        Assert.Equal(code.Last() == "TD1", Play.Obj("Light1").activeInHierarchy);
         Assert.Empty(play.Errors);
     }
 

@@ -36,12 +36,12 @@ public class TrafficTests
         play.Run("click Precalculate SwitchSpawn", "frames 1");
         Assert.Empty(awp.AllSpawnedCars);
         Assert.Empty(Play.Obj("Traffic").transform.Cast<Transform>());
-        Assert.False(awp.CarsSpawned || Play.Obj("CrossRoadAI").activeSelf);
+        Assert.False(awp.CarsSpawned || Play.Obj("CrossRoadAI").activeInHierarchy);
         Assert.Equal("Disable Pure Time Attack Mode", Play.Get<Text>("TrafficStatus").text);
         play.Run("click Precalculate SwitchSpawn", "frames 10");
         Assert.Equal(10, awp.AllSpawnedCars.Count(c => c));
         Assert.Equal(10, awp.AllSpawnedCars.Count);
-        Assert.True(Play.Obj("CrossRoadAI").activeSelf);
+        Assert.True(Play.Obj("CrossRoadAI").activeInHierarchy);
         Assert.Equal("Enable Pure Time Attack Mode", Play.Get<Text>("TrafficStatus").text);
         Assert.Empty(play.Errors);
     }

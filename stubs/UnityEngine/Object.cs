@@ -75,7 +75,6 @@ namespace UnityEngine
             if (!asset) Engine.components.Add(c);
         }
 
-        public bool activeSelf => active;
         public bool activeInHierarchy => active && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
 
         public void SetActive(bool value)

@@ -8,15 +8,14 @@ namespace UnityEngine
 {
     public enum ForceMode { Force, VelocityChange }
 
-    /// <summary>A box (center, size) on its transform's position, along the world axes.</summary>
+    /// <summary>A box of the given size around its transform's position, along the world axes.</summary>
     public class Collider : Component
     {
         public bool isTrigger;
-        public Vector3 center;
         public Vector3 size = new Vector3(1, 1, 1);
 
-        internal Vector3 Min => transform.position + center - size / 2;
-        internal Vector3 Max => transform.position + center + size / 2;
+        internal Vector3 Min => transform.position - size / 2;
+        internal Vector3 Max => transform.position + size / 2;
         internal bool Holds(Vector3 p) => p.x >= Min.x && p.x <= Max.x && p.y >= Min.y && p.y <= Max.y && p.z >= Min.z && p.z <= Max.z;
         internal bool Overlaps(Collider o)
         {
