@@ -54,11 +54,14 @@ public class PauseDetection : ModBehaviour
         }
 
         SpawnedRoomIds = FindObjectsOfType<ObjectID>();
-        // Needs at least one ObjectID in the scene; the span from first to last found is used as
-        // the overview size.
-        PointsDist = Vector3.Distance(SpawnedRoomIds[0].transform.position, SpawnedRoomIds[SpawnedRoomIds.Length - 1].transform.position);
+        // The span from first to last found is used as the overview size; with no ObjectID in the
+        // scene there is no overview and the minimap stays in its corner.
+        if (SpawnedRoomIds.Length > 0)
+        {
+            PointsDist = Vector3.Distance(SpawnedRoomIds[0].transform.position, SpawnedRoomIds[SpawnedRoomIds.Length - 1].transform.position);
+        }
 
-        if (MenuActive)
+        if (MenuActive && SpawnedRoomIds.Length > 0)
         {
             TempSize = PointsDist;
             // The overview centres halfway between the first and last found pieces.

@@ -161,14 +161,15 @@ public class PreCalculate : ModBehaviour
                         CurrentSpawnedRoom.GetComponent<RoomBehavior>().enabled = false;
                     }
                     CurrentSpawnedRoom.transform.SetParent(GameObject.Find("RoomParent").transform);
-                    // On the last entry the index stays put and the loop breaks, so it cannot run
-                    // past the list.
+                    // On the last entry the index stays put, the loop breaks and seed spawning
+                    // ends, so it cannot run past the list or place the last piece again.
                     if (CurrSeedArrayIndex != SeedArray.Count - 1)
                     {
                         CurrSeedArrayIndex++;
                     }
                     else
                     {
+                        SpawnFromSeedV2 = false;
                         break;
                     }
                 }
@@ -228,6 +229,11 @@ public class PreCalculate : ModBehaviour
                 {
                     SpawnFromSeedV2 = false;
                 }
+            }
+            // An entry that names no piece, such as a tag before the end, is passed over.
+            if (!TrackPieces.Any(TP => TP.GetComponent<ObjectID>().GOID == SeedArray[CurrSeedArrayIndex]) && CurrSeedArrayIndex != SeedArray.Count - 1)
+            {
+                CurrSeedArrayIndex++;
             }
         }
 

@@ -94,15 +94,15 @@ public class RoomBehavior : ModBehaviour
         }
 
 
-        // After the loop AllPieces has length total minus one, because the last pass uses i =
-        // total - 1; with a total of 0 no array is made.
-        for(int i = 0; i < AllStraightRooms.Length + AllLeftTurns.Length + AllRightTurns.Length + AllFinishRooms.Length + AllStartingRooms.Length + AllHillRoads.Length + AllHillLeftTurns.Length + AllHillRightTurns.Length; i++)
+        // After the loop AllPieces has one slot for each copied prefab, because the last pass uses
+        // i = that total.
+        for(int i = 0; i <= AllStraightRooms.Length + AllLeftTurns.Length + AllRightTurns.Length + AllFinishRooms.Length + AllHillRoads.Length + AllHillLeftTurns.Length + AllHillRightTurns.Length; i++)
         {
             AllPieces = new GameObject[i];
         }
 
         // The copy order (straights, left, right, hill, hill left, hill right, finish) fixes each
-        // prefab's index in AllPieces; starting rooms are counted in the length but never copied.
+        // prefab's index in AllPieces; starting rooms are never copied.
         AllStraightRooms.CopyTo(AllPieces, 0);
         AllLeftTurns.CopyTo(AllPieces, AllStraightRooms.Length);
         AllRightTurns.CopyTo(AllPieces, AllStraightRooms.Length + AllLeftTurns.Length);
@@ -111,10 +111,10 @@ public class RoomBehavior : ModBehaviour
         AllHillRightTurns.CopyTo(AllPieces, AllStraightRooms.Length + AllLeftTurns.Length + AllRightTurns.Length + AllHillRoads.Length + AllHillLeftTurns.Length);
         AllFinishRooms.CopyTo(AllPieces, AllStraightRooms.Length + AllLeftTurns.Length + AllRightTurns.Length + AllHillRoads.Length + AllHillLeftTurns.Length + AllHillRightTurns.Length);
 
-        // Repeat over Length - 1 and then the increment keep the index between 1 and Length - 1,
-        // so seed replay scans a different prefab each frame.
-        IndexRotation = (int)Mathf.Repeat(IndexRotation, AllPieces.Length - 1);
+        // The increment and then Repeat over Length keep the index between 0 and Length - 1, so
+        // seed replay scans a different prefab each frame.
         IndexRotation++;
+        IndexRotation = (int)Mathf.Repeat(IndexRotation, AllPieces.Length);
         
 
         // Seed replay turns off random spawning and only places a piece once the scanned prefab's
@@ -123,7 +123,8 @@ public class RoomBehavior : ModBehaviour
         {
             CanSpawnRoom = false;
 
-            if (AllPieces[IndexRotation].GetComponent<ObjectID>().GOID == RoomOption.SeedArray[RoomOption.CurrSeedArrayIndex]
+            if (RoomOption.CurrSeedArrayIndex < RoomOption.SeedArray.Count
+                && AllPieces[IndexRotation].GetComponent<ObjectID>().GOID == RoomOption.SeedArray[RoomOption.CurrSeedArrayIndex]
                 && RoomOption.SpawnedRoomIds.Count != RoomOption.SeedArray.Count)
             {
                 RoomOption.CurrSeedArrayIndex++;
@@ -184,9 +185,9 @@ public class RoomBehavior : ModBehaviour
             SpawnedRoom = this.gameObject;
         }
 
-        // Next to last slot (count above MaxRooms - 2): a fixed straight is forced, so
-        // AllStraightRooms must hold at least 8 entries. Hill pieces skip this rule.
-        if(SpawnCount > RoomOption.MaxRooms - 2 && CanSpawnRoom && StaticPieceType != TypeList.SloppedPiece)
+        // Next to last slot (count MaxRooms - 1): a fixed straight is forced, so AllStraightRooms
+        // must hold at least 8 entries. Hill pieces skip this rule.
+        if(SpawnCount > RoomOption.MaxRooms - 2 && SpawnCount <= RoomOption.MaxRooms - 1 && CanSpawnRoom && StaticPieceType != TypeList.SloppedPiece)
         {
             CanSpawnRoom = false;
 
@@ -283,7 +284,7 @@ public class RoomBehavior : ModBehaviour
                 {
                     TryToSpawnAgain = true;
                 }
-                if (RoomOption.RngChance >= 6 && RoomOption.RngChance <= 10 && RandomRoomNumber == 1 && !NewSpawnedRoom && PieceType != TypeList.TurnRightPiece)
+                if (RoomOption.RngChance >= 6 && RoomOption.RngChance <= 10 && RandomRoomNumber == 1 && !NewSpawnedRoom && PieceType != TypeList.TurnRightPiece && AllRightTurns.Length > 0)
                 {
                     SpawnedRoom = (GameObject)Instantiate(AllRightTurns[Random.Range(0, AllRightTurns.Length)], SnapPoint.transform.position, SnapPoint.transform.rotation);
                     NewSpawnedRoom = true;

@@ -151,7 +151,11 @@ public class TrackCreation : ModBehaviour
             SpawnedBlocks[0].transform.SetParent(GameObject.Find("RoomParent").transform);
 
             // Seed starts with the start piece's GOID followed by a space; every later piece
-            // appends to this.
+            // appends to this. On the first enable Start has not yet added its entry.
+            if (Seed.Count == 0)
+            {
+                Seed.Add(" ");
+            }
             Seed[Seed.Count - 1] = SpawnedBlocks[SpawnedBlocks.Count - 1].GetComponent<ObjectID>().GOID + " ";
 
             Destroy(PreviewBlock);
@@ -308,7 +312,10 @@ public class TrackCreation : ModBehaviour
                 BlockIndex = 0;
             }
             PreviewBlock = Instantiate(EveryBlock[BlockIndex], SpawnedBlocks[SpawnedBlocks.Count - 1].transform.Find("SnapPoint").transform.position, SpawnedBlocks[SpawnedBlocks.Count - 1].transform.Find("SnapPoint").transform.rotation) as GameObject;
-            PreviewBlock.GetComponent<RoomBehavior>().enabled = false;
+            if (PreviewBlock.GetComponent<RoomBehavior>() != null)
+            {
+                PreviewBlock.GetComponent<RoomBehavior>().enabled = false;
+            }
         }
 
         // Middle click places a copy of the preview, so the placed piece keeps the preview's

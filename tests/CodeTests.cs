@@ -54,6 +54,15 @@ public class CodeTests
     }
 
     [Fact]
+    public void CodeEndingInAPieceOtherThanTheFinishPlacesItOnce()
+    {
+        var play = new Play("--random", "1");
+        Load(play, "ST S1 S2");
+        Assert.Equal(new[] { "S1", "S2" }, Play.Obj("RoomParent").transform.Cast<Transform>().Select(t => t.GetComponent<ObjectID>().GOID));
+        Assert.Empty(play.Errors);
+    }
+
+    [Fact]
     public void OneWordCodeIsIgnored()
     {
         var play = new Play("--random", "1");

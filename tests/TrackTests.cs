@@ -62,11 +62,15 @@ public class TrackTests
             play.Run("type RoomCount 16", "click Precalculate SetMaxRooms", "frames 120");
             var code = Play.Get<PreCalculate>("Precalculate").Seed.Split(' ').SkipLast(1).ToArray();
             Assert.Equal(17, code.Length);
-            // Piece MaxRooms - 1 flat: it is followed by AllStraightRooms[7], and only a slopped piece ends in the finish.
+            // Piece MaxRooms - 1 flat: it is followed by AllStraightRooms[7], and the slopped piece ends in the finish.
             if (Flat.Contains(code[^3])) Assert.Equal("HT", code[^2]);
             Assert.DoesNotContain(code[^2], Flat);
             var turns = code.Where(g => g == "TL" || g == "HL" || g == "TR" || g == "HR").Select(g => g.EndsWith("L")).ToList();
             for (int i = 1; i < turns.Count; i++) Assert.NotEqual(turns[i - 1], turns[i]);
         }
+        // A flat piece already past MaxRooms - 1, as when the count is lowered while the track grows, ends it.
+        var lowered = new Play("--random", "3");
+        lowered.Run("frames 8", "type RoomCount 3", "click Precalculate SetMaxRooms", "frames 100");
+        Assert.EndsWith("TL TR FI TD1", Play.Get<PreCalculate>("Precalculate").Seed);
     }
 }
