@@ -116,7 +116,11 @@ public class EventTimer : ModBehaviour
                 SecondString = (((int)seconds).ToString());
             }
 
-            TimerString.text = "Time:" + MinuteString + ":" + SecondString + "." + fraction.ToString("000");
+            // A checkpoint counter keeps showing its count.
+            if (!isCheckpointCounter)
+            {
+                TimerString.text = "Time:" + MinuteString + ":" + SecondString + "." + fraction.ToString("000");
+            }
         }
         else 
         {
@@ -150,6 +154,10 @@ public class EventTimer : ModBehaviour
     IEnumerator TimerHide()
     {
         yield return new WaitForSeconds(6f);
-        TimerString.gameObject.GetComponent<Image>().enabled = false;
+        // A run started since then keeps its background.
+        if (TimeStop)
+        {
+            TimerString.gameObject.GetComponent<Image>().enabled = false;
+        }
     }
 }

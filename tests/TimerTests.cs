@@ -52,7 +52,7 @@ public class TimerTests
     }
 
     [Fact]
-    public void DisplayPadsTheFraction()
+    public void DisplayPadsTheFractionOrCountsCheckpoints()
     {
         var play = new Play("--random", "1");
         play.Run("frames 300");
@@ -60,6 +60,11 @@ public class TimerTests
         Timer.TimeStop = true;
         play.Run("frames 1");
         Assert.Equal("Time:01:15.050", Play.Get<InputField>("TimerText").text);
+        Timer.isCheckpointCounter = true;
+        Timer.CheckpointsRemaining = 2;
+        Timer.MaxChecks = 5;
+        play.Run("frames 1");
+        Assert.Equal("Checkpoints: 2/5", Play.Get<InputField>("TimerText").text);
     }
 
     [Fact]
