@@ -26,6 +26,9 @@ public class TerrainMorphing : ModBehaviour
         // afterwards.
         RenderTexture.active = RenderTextureHeight;
 
+        // The textures of an earlier call are released before new ones are made.
+        Destroy(HeightMapResult);
+        Destroy(FinalResults);
         HeightMapResult = new Texture2D(RenderTextureHeight.width, RenderTextureHeight.height, TextureFormat.RGB24, false);
 
         HeightMapResult.ReadPixels(new Rect(0, 0, RenderTextureHeight.width, RenderTextureHeight.height), 0, 0);
