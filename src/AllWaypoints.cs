@@ -132,8 +132,8 @@ public class AllWayPoints : ModBehaviour
                 {
                     if (CurrentWaypoints.CanSpawnCar)
                     {
-                        // Cars appear 1 unit above their waypoint.
-                        GameObject carPrefab = Instantiate(CarPrefabs[UnityEngine.Random.Range(0, CarPrefabs.Length)], new Vector3(CurrentWaypoints.transform.position.x, CurrentWaypoints.transform.position.y + 1f, CurrentWaypoints.transform.position.z), new Quaternion(CurrentWaypoints.transform.rotation.x, CurrentWaypoints.transform.rotation.y - 90, CurrentWaypoints.transform.rotation.z, 1)) as GameObject;
+                        // Cars appear 1 unit above their waypoint, turned 90 degrees left of it.
+                        GameObject carPrefab = Instantiate(CarPrefabs[UnityEngine.Random.Range(0, CarPrefabs.Length)], new Vector3(CurrentWaypoints.transform.position.x, CurrentWaypoints.transform.position.y + 1f, CurrentWaypoints.transform.position.z), Quaternion.Euler(CurrentWaypoints.transform.eulerAngles.x, CurrentWaypoints.transform.eulerAngles.y - 90, CurrentWaypoints.transform.eulerAngles.z)) as GameObject;
                         carPrefab.name = "RoamingCar";
                         carPrefab.transform.SetParent(CarSpawnParent.transform);
 
@@ -155,7 +155,7 @@ public class AllWayPoints : ModBehaviour
                     if (CurrentWaypoints.CanSpawnCar)
                     {
                         // Oncoming traffic always uses the first prefab.
-                        GameObject carPrefab = Instantiate(CarPrefabs[0], new Vector3(CurrentPos.position.x, CurrentPos.position.y + 1f, CurrentPos.position.z), new Quaternion(CurrentPos.rotation.x, CurrentPos.rotation.y - 90, CurrentPos.rotation.z, CurrentPos.rotation.w)) as GameObject;
+                        GameObject carPrefab = Instantiate(CarPrefabs[0], new Vector3(CurrentPos.position.x, CurrentPos.position.y + 1f, CurrentPos.position.z), Quaternion.Euler(CurrentPos.eulerAngles.x, CurrentPos.eulerAngles.y - 90, CurrentPos.eulerAngles.z)) as GameObject;
                         carPrefab.name = "RoamingCar";
                         carPrefab.transform.SetParent(CarSpawnParent.transform);
 

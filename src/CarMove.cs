@@ -151,7 +151,7 @@ public class CarMove : ModBehaviour
                 {
                     if (Vector3.Distance(transform.position, Waypoints[WaypointsIndex].position) < 10f)
                     {
-                        transform.position = AWP.AllOncoming[WaypointsIndex].transform.position;
+                        transform.position = Waypoints[WaypointsIndex].position;
                         AtStartingPos = true;
                     } 
                     else 

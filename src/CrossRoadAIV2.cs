@@ -70,7 +70,7 @@ using ModTool.Interface;
 
                 // Speed is vehicleSpeed × Throttle × SpeedMultiplier. Throttle starts at 0, so
                 // vehicles start at rest and accelerate.
-                CRVehicles[i].position = Vector3.MoveTowards(CRVehicles[i].position, targetPos[1].position, Time.deltaTime * vehicleSpeed * Throttle[i] * Time.timeScale * SpeedMultiplier);
+                CRVehicles[i].position = Vector3.MoveTowards(CRVehicles[i].position, targetPos[1].position, Time.deltaTime * vehicleSpeed * Throttle[i] * SpeedMultiplier);
                 // Within 1 unit of the end, the vehicle jumps back to the start.
                 if (Vector3.Distance(CRVehicles[i].position, targetPos[1].position) < 1)
                 {
@@ -78,7 +78,8 @@ using ModTool.Interface;
                 }
 
                 CurrentPos[i] = CRVehicles[i].position;
-                CurrentVelocty[i] = (CurrentPos[i] - PreviousPos[i]) / Time.deltaTime;
+                // A paused frame (deltaTime 0) has no velocity, so no NaN reaches the wheel spin.
+                CurrentVelocty[i] = Time.deltaTime > 0 ? (CurrentPos[i] - PreviousPos[i]) / Time.deltaTime : Vector3.zero;
                 PreviousPos[i] = CurrentPos[i];
                 // Wheel spin accumulates the forward velocity as degrees each frame.
                 TireRotation[i] += new Vector3(transform.InverseTransformDirection(CurrentVelocty[i]).z, 0f, 0f);
@@ -95,9 +96,9 @@ using ModTool.Interface;
                     // Braking is twice the acceleration rate. With vehicleSpeed 30 the rates are
                     // 3.2/s and 1.6/s, so a full stop takes about 0.31 s and full throttle about
                     // 0.63 s.
-                    Throttle[i] -= (Time.deltaTime * 2f * (1f + vehicleSpeed * 0.02f) * Time.timeScale * BrakeMultiplier);
+                    Throttle[i] -= (Time.deltaTime * 2f * (1f + vehicleSpeed * 0.02f) * BrakeMultiplier);
                 } else {
-                    Throttle[i] += (Time.deltaTime * (1f + vehicleSpeed * 0.02f) * Time.timeScale * BrakeMultiplier);
+                    Throttle[i] += (Time.deltaTime * (1f + vehicleSpeed * 0.02f) * BrakeMultiplier);
                 }
                 Throttle[i] = Mathf.Clamp(Throttle[i], 0, 1);
             }

@@ -63,7 +63,7 @@ using ModTool.Interface;
             {
                 // Brake torque ramps at 9000/s, reaching the 10000 cap in about 1.1 s. Velocity
                 // also drops 10% per frame.
-                SmoothBraking += Time.deltaTime * 9000 * Time.timeScale;
+                SmoothBraking += Time.deltaTime * 9000;
                 CarRB.velocity = CarRB.velocity * 0.9f;
             }
             else 
@@ -84,7 +84,7 @@ using ModTool.Interface;
 
             // eulerAngles run from 0 to 360. Pitch above 30° or roll above 30° either way counts
             // as tipped, and the car is turned upright at 100°/s.
-            if ((transform.eulerAngles.x > 30 && transform.eulerAngles.x < 320) || (transform.eulerAngles.z > 30 && transform.eulerAngles.z < 330))
+            if ((transform.eulerAngles.x > 30 && transform.eulerAngles.x < 330) || (transform.eulerAngles.z > 30 && transform.eulerAngles.z < 330))
             {
                 transform.rotation = Quaternion.RotateTowards(transform.rotation, EndingPos.rotation, Time.deltaTime * 100);
             }

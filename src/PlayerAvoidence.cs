@@ -63,6 +63,11 @@ public class PlayerAvoidence : ModBehaviour
         if (AllObstacles.Length > 0)
         {
             ClosestObstacle = AllObstacles[0].transform;
+            // The car's own obstacle is no candidate while another one exists.
+            if (AllObstacles[0] == transform.parent.GetComponent<TrafficObstacleID>() && AllObstacles.Length > 1)
+            {
+                ClosestObstacle = AllObstacles[1].transform;
+            }
         }
 
         spawnedCars = (AllWayPoints) FindObjectOfType(typeof(AllWayPoints));

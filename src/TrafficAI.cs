@@ -64,14 +64,13 @@ public class TrafficAI : ModBehaviour
 
     void Start()
     {
-        
+        CarRB = GetComponent<Rigidbody>();
         if (IsRoaming == true)
         {
 
             // Parks the agent where it stands until the seed is generated and a waypoint
             // destination is set.
             Pathfollower.destination = Pathfollower.transform.position;
-            CarRB = GetComponent<Rigidbody>();
             FinishedSeed = FindObjectOfType(typeof(PreCalculate)) as PreCalculate;
 
             AWP = GameObject.Find("Precalculate").GetComponent<AllWayPoints>();
@@ -134,8 +133,7 @@ public class TrafficAI : ModBehaviour
             }
         }
 
-        // Runs even when not roaming, so CarRB is only set if IsRoaming is true; otherwise this
-        // line needs the rigidbody assigned some other way.
+        // Runs whether roaming or not; CarRB is set above either way.
         CarRB.centerOfMass = MassCenter;
     }
 
@@ -195,7 +193,7 @@ public class TrafficAI : ModBehaviour
         {
             // Counts time spent near the target; after 2 seconds the waypoint is skipped so a
             // blocked agent cannot stall forever.
-            NextCheckpointTimer += Time.deltaTime * Time.timeScale;
+            NextCheckpointTimer += Time.deltaTime;
         }
 
         if (Vector3.Distance(Pathfollower.transform.position, Waypoints[WaypointsIndex].position) < 3 || NextCheckpointTimer > 2)
@@ -282,12 +280,12 @@ public class TrafficAI : ModBehaviour
         // second; outside ±30 degrees or past 10 units it resets.
         if (AvoidenceComponent.Angle > -30f && AvoidenceComponent.Angle < 0 && AvoidenceComponent.ObstacleDistance > 1 && AvoidenceComponent.ObstacleDistance < 10)
         {
-            ObstacleSteering -= Time.deltaTime * 120 * Time.timeScale;
+            ObstacleSteering -= Time.deltaTime * 120;
         }
 
         else if (AvoidenceComponent.Angle > 0 && AvoidenceComponent.Angle < 30f && AvoidenceComponent.ObstacleDistance > 1 && AvoidenceComponent.ObstacleDistance < 10)
         {
-            ObstacleSteering += Time.deltaTime * 120 * Time.timeScale;
+            ObstacleSteering += Time.deltaTime * 120;
         }
     
         if (AvoidenceComponent.Angle < -30f || AvoidenceComponent.Angle > 30f || AvoidenceComponent.ObstacleDistance > 10)
@@ -307,8 +305,8 @@ public class TrafficAI : ModBehaviour
         angle = Mathf.Clamp(angle, -60f, 60f);
 
         // Steer changes at most 250 degrees per second, so a sudden target swing is smoothed.
-        SteeringWheels[0].steerAngle = Mathf.MoveTowards(SteeringWheels[0].steerAngle, Mathf.Clamp(angle + ObstacleSteering, -60f, 60f), Time.deltaTime * 250 * Time.timeScale );
-        SteeringWheels[1].steerAngle = Mathf.MoveTowards(SteeringWheels[1].steerAngle, Mathf.Clamp(angle + ObstacleSteering, -60f, 60f), Time.deltaTime * 250 * Time.timeScale);
+        SteeringWheels[0].steerAngle = Mathf.MoveTowards(SteeringWheels[0].steerAngle, Mathf.Clamp(angle + ObstacleSteering, -60f, 60f), Time.deltaTime * 250);
+        SteeringWheels[1].steerAngle = Mathf.MoveTowards(SteeringWheels[1].steerAngle, Mathf.Clamp(angle + ObstacleSteering, -60f, 60f), Time.deltaTime * 250);
 
         float magnitude = (Vector3.Distance(Pathfollower.transform.position, transform.position));
 
@@ -317,7 +315,7 @@ public class TrafficAI : ModBehaviour
         // && binds tighter than ||, so the brake trigger alone is enough to brake.
         if (AvoidenceComponent.Angle > -5 && AvoidenceComponent.Angle < 5 && AvoidenceComponent.ObstacleDistance < 15 || BrakeTrigger.TriggerActivated == true)
         {
-            SmoothBraking += Time.deltaTime * 8000 * Time.timeScale;
+            SmoothBraking += Time.deltaTime * 8000;
 
             // Cuts speed by 15% every frame while braking, so the effect depends on frame rate.
             CarRB.velocity *= 0.85f; Braking = true;
@@ -431,15 +429,15 @@ public class TrafficAI : ModBehaviour
             transform.position = new Vector3(Pathfollower.transform.position.x, Pathfollower.transform.position.y + 1, Pathfollower.transform.position.z);
             CarRB.velocity = new Vector3(0, 0, 0);
             Pathfollower.speed = 60;
-            CalibrationTime += Time.deltaTime * Time.timeScale;
+            CalibrationTime += Time.deltaTime;
         }
 
 
         if (CalibrationTime > 0.3f && CalibrationTime < 0.45f)
         {
-            transform.rotation = new Quaternion(transform.rotation.x, Pathfollower.transform.rotation.y , transform.rotation.z, transform.rotation.w);
+            transform.rotation = Quaternion.Euler(transform.eulerAngles.x, Pathfollower.transform.eulerAngles.y, transform.eulerAngles.z);
 
-            CalibrationTime += Time.deltaTime * Time.timeScale;
+            CalibrationTime += Time.deltaTime;
 
             CarRB.angularVelocity = new Vector3( CarRB.angularVelocity.x * 0.1f,CarRB.angularVelocity.y * 0.1f, CarRB.angularVelocity.z * 0.1f);
 
@@ -452,18 +450,23 @@ public class TrafficAI : ModBehaviour
         // counts toward a reset.
         if ((transform.eulerAngles.x > 45 && transform.eulerAngles.x < 315) || (transform.eulerAngles.z > 45 && transform.eulerAngles.z < 315))
         {
-            CarResetTimer += Time.deltaTime * Time.timeScale;
+            CarResetTimer += Time.deltaTime;
         }
         else if (CarRB.velocity.magnitude < 1 && BrakeTrigger.TriggerActivated == false && Braking == false)
         {
-            CarResetTimer += Time.deltaTime * Time.timeScale;
+            CarResetTimer += Time.deltaTime;
+        }
+        // Driving on clears the count, unless a reset is already under way.
+        else if (CarResetTimer <= 2)
+        {
+            CarResetTimer = 0;
         }
 
         // After 2 seconds the car is kept pointing at the agent until the timer passes 5 and is
         // cleared.
         if (CarResetTimer > 2)
         {
-            CarResetTimer += Time.deltaTime * Time.timeScale;
+            CarResetTimer += Time.deltaTime;
 
             transform.LookAt(Pathfollower.transform.position);
         }

@@ -28,6 +28,12 @@ public class CrossroadTests
         play.Run("frames 2");
         Assert.True(Vector3.Distance(before, vehicle.position) > 2 * first);
         Assert.NotEqual(wheel, vehicle.Find("Wheel_1").localRotation);
+        // A paused game (time scale 0) leaves the wheels turnable.
+        Time.timeScale = 0;
+        play.Run("frames 1");
+        Time.timeScale = 1;
+        play.Run("frames 1");
+        Assert.False(float.IsNaN(vehicle.Find("Wheel_1").localRotation.x));
         play.Run("frames 100");
         before = vehicle.position;
         play.Run("frames 20");

@@ -26,6 +26,8 @@ public class TrafficTests
         Assert.Equal(10, Play.Obj("Traffic").transform.Cast<Transform>().Count());
         Assert.Equal(Play.Obj("StartLinePoint").transform, awp.StartingPoints[0]);
         var cars = awp.AllSpawnedCars;
+        // Each car is turned 90 degrees left of its waypoint, which faces along the road.
+        Assert.All(cars, c => Assert.Equal(270, c.transform.eulerAngles.y, 2));
         for (int i = 0; i < 5; i++)
         {
             Assert.True(Driver(cars[i]).enabled && !Driver(cars[i]).IsOncoming);
@@ -99,7 +101,7 @@ public class TrafficTests
         play.Run($"move Player_Human {ahead.x} {ahead.y} {ahead.z}", "frames 2");
         Assert.Equal("Player_Human", Driver(body.parent.gameObject).AvoidenceComponent.ClosestObject.name);
         Assert.True(Driver(body.parent.gameObject).TestBrakeFloat > 0);
-        play.Run("move Player_Human 0 0 -10", "frames 600");
+        play.Run("move Player_Human 0 0 -10", "frames 700");
         // The road light is raised after 10 s: a forward car stops with its trigger on it.
         Assert.Contains(Waypoints.AllSpawnedCars.Select(Driver), ai => ai.BrakeTrigger.TriggerActivated
             && ai.TestBrakeFloat > 0 && ai.GetComponent<Rigidbody>().velocity.magnitude < 0.5f);
@@ -131,6 +133,18 @@ public class TrafficTests
         Assert.Equal(new[] { 1, 2, 3, 4, 1 }, indexes.Take(5));
         Assert.NotEmpty(guideMoves);
         Assert.All(guideMoves, d => Assert.True(d < 7));
+        Assert.Empty(play.Errors);
+    }
+
+    [Fact]
+    public void OncomingCarMoveSnapsOntoItsOwnRoute()
+    {
+        var play = new Play("--random", "1");
+        var car1 = Play.Get<CarMove>("Car1");
+        car1.OncomingTraffic = true;
+        for (int frame = 0; frame < 20 && !car1.AtStartingPos; frame++) play.Run("frames 1");
+        Assert.True(car1.AtStartingPos);
+        Assert.Equal(car1.Waypoints[car1.WaypointsIndex].position, car1.transform.position);
         Assert.Empty(play.Errors);
     }
 }

@@ -69,6 +69,7 @@ namespace UnityEngine
 
         internal static Quaternion AngleAxis(float degrees, Vector3 axis)
             => new Quaternion(Num.Quaternion.CreateFromAxisAngle(axis.N, degrees * Mathf.Deg2Rad));
+        public static Quaternion Euler(float x, float y, float z) => Euler(new Vector3(x, y, z));
         public static Quaternion Euler(Vector3 e) => AngleAxis(e.y, Vector3.up) * AngleAxis(e.x, Vector3.right) * AngleAxis(e.z, Vector3.forward);
 
         /// <summary>Degrees, each in 0..360.</summary>
